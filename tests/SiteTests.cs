@@ -1,0 +1,31 @@
+using System;
+using System.Net.Http;
+using Xunit;
+
+namespace ReqRespTagDetails.Tests
+{
+    /// <summary>
+    /// The pages and template actions of the site that run.sh started, over HTTP.
+    /// </summary>
+    public class SiteTests
+    {
+        internal static readonly HttpClient Site = new HttpClient
+        {
+            BaseAddress = new Uri(Environment.GetEnvironmentVariable("SITE_URL") ?? "http://127.0.0.1:8080/"),
+            Timeout = TimeSpan.FromMinutes(2)
+        };
+
+        [Fact]
+        public void HomePageShowsItsTitle()
+        {
+            Assert.Contains("<title>Home Page</title>", Site.GetStringAsync("").Result);
+        }
+
+        [Fact]
+        public void TemplateActionsAnswerTheirFixedValues()
+        {
+            Assert.Equal("[\"value1\",\"value2\"]", Site.GetStringAsync("api/values").Result);
+            Assert.Equal("\"value\"", Site.GetStringAsync("api/ReqRespTagDetails/5").Result);
+        }
+    }
+}
