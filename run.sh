@@ -56,10 +56,12 @@ start() {
   dotnet build stubs/Switch -nologo -v q
   keys
   database
-  (cd stubs/Switch && setsid mono bin/Debug/net48/Switch.exe $SWITCH_PORT "$SITE/Keys/bank.cer" "$SITE/Keys/switch.pfx" vehicles.txt \
-    > "$RUN/switch.log" 2>&1 & echo $! > "$RUN/switch.pid")
-  (cd "$SITE" && setsid fastcgi-mono-server4 /applications=/:"$SITE" /socket=tcp:127.0.0.1:$FCGI_PORT \
-    > "$RUN/fastcgi.log" 2>&1 & echo $! > "$RUN/fastcgi.pid")
+  (cd stubs/Switch && exec mono bin/Debug/net48/Switch.exe $SWITCH_PORT "$SITE/Keys/bank.cer" "$SITE/Keys/switch.pfx" vehicles.txt \
+    > "$RUN/switch.log" 2>&1) &
+  echo $! > "$RUN/switch.pid"
+  # The site's folders in Web.config are taken from this working folder.
+  (cd "$SITE" && exec fastcgi-mono-server4 /applications=/:"$SITE" /socket=tcp:127.0.0.1:$FCGI_PORT > "$RUN/fastcgi.log" 2>&1) &
+  echo $! > "$RUN/fastcgi.pid"
   sed -e "s|@RUN@|$RUN|g" -e "s|@SITE@|$SITE|g" -e "s|@PORT@|$PORT|g" -e "s|@FCGI_PORT@|$FCGI_PORT|g" nginx.conf > "$RUN/nginx.conf"
   nginx -c "$RUN/nginx.conf"
   until curl -sf -m 120 -o /dev/null "http://127.0.0.1:$PORT/"; do sleep 1; done
