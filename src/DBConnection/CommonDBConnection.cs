@@ -72,9 +72,8 @@ namespace ReqRespTagDetails.DBConnection
         }
 
         /// <summary>
-        /// Returns the serial number from p_out. It returns 0 when the response has no Vehicle (the
-        /// procedure is not called) or when any step fails, and callers cannot tell these cases
-        /// apart.
+        /// Returns the serial number from p_out, or 0 when any step fails. A response without
+        /// Vehicle is saved with empty vehicle details.
         /// </summary>
         public int SaveRequestRespose(RespTagDetails resp,string xmlReq, string xmlresp)
         {
@@ -143,24 +142,25 @@ namespace ReqRespTagDetails.DBConnection
                             }
                         }
                     }
-                    objCmds.Parameters.Add("p_reqs_timestamp", OracleType.VarChar).Value = resp.Head.Ts;
-                    objCmds.Parameters.Add("p_resp_code", OracleType.VarChar).Value = resp.Txn.Resp.RespCode;
-                    objCmds.Parameters.Add("p_resp_result", OracleType.VarChar).Value = resp.Txn.Resp.Result;
-                    // Convert.ToString formats the DateTime with the current culture, so the
-                    // stored text depends on the server's regional settings.
-                    objCmds.Parameters.Add("p_resp_time_stamp", OracleType.VarChar).Value = Convert.ToString(resp.Txn.Resp.Ts);
-                    objCmds.Parameters.Add("p_req_xml_path", OracleType.VarChar).Value = xmlReq;
-                    objCmds.Parameters.Add("p_resp_xml_path", OracleType.VarChar).Value = xmlresp;
-                    objCmds.Parameters.Add("p_txn_id", OracleType.VarChar).Value = resp.Txn.Id;
-                    objCmds.Parameters.Add("p_out", OracleType.Number).Direction = ParameterDirection.Output;
-                    objConn.Open();
-                    obTransaction = objConn.BeginTransaction();
-                    objCmds.Transaction = obTransaction;
-                    objCmds.ExecuteNonQuery();
-                    // A null p_out becomes "", which makes Convert.ToInt32 throw, and the catch
-                    // turns that into 0.
-                    intTxnSlNo = Convert.ToInt32(Convert.ToString(objCmds.Parameters["p_out"].Value));
                 }
+                objCmds.Parameters.Add("p_reqs_timestamp", OracleType.VarChar).Value = resp.Head.Ts;
+                objCmds.Parameters.Add("p_resp_code", OracleType.VarChar).Value = resp.Txn.Resp.RespCode;
+                objCmds.Parameters.Add("p_resp_result", OracleType.VarChar).Value = resp.Txn.Resp.Result;
+                // Convert.ToString formats the DateTime with the current culture, so the
+                // stored text depends on the server's regional settings.
+                objCmds.Parameters.Add("p_resp_time_stamp", OracleType.VarChar).Value = Convert.ToString(resp.Txn.Resp.Ts);
+                objCmds.Parameters.Add("p_req_xml_path", OracleType.VarChar).Value = xmlReq;
+                objCmds.Parameters.Add("p_resp_xml_path", OracleType.VarChar).Value = xmlresp;
+                objCmds.Parameters.Add("p_txn_id", OracleType.VarChar).Value = resp.Txn.Id;
+                objCmds.Parameters.Add("p_out", OracleType.Number).Direction = ParameterDirection.Output;
+                objConn.Open();
+                obTransaction = objConn.BeginTransaction();
+                objCmds.Transaction = obTransaction;
+                objCmds.ExecuteNonQuery();
+                // A null p_out becomes "", which makes Convert.ToInt32 throw, and the catch
+                // turns that into 0.
+                intTxnSlNo = Convert.ToInt32(Convert.ToString(objCmds.Parameters["p_out"].Value));
+                obTransaction.Commit();
                 return intTxnSlNo;
             }
             catch (Exception ex)
