@@ -95,12 +95,16 @@ namespace ReqRespTagDetails.Tests
         /// </summary>
         static string Saved(int slNo)
         {
+            return Scalar("SELECT resp_xml_path || '|' || veh_reg_no || '|' || resp_code FROM tag_details WHERE sl_no = " + slNo);
+        }
+
+        internal static string Scalar(string sql)
+        {
             OracleConnection connection = new OracleConnection(CommonDBConnection.DecryptConnectionPassword());
             connection.Open();
             try
             {
-                OracleCommand command = new OracleCommand { Connection = connection, CommandText = "SELECT resp_xml_path || '|' || veh_reg_no || '|' || resp_code FROM tag_details WHERE sl_no = " + slNo };
-                return Convert.ToString(command.ExecuteScalar());
+                return Convert.ToString(new OracleCommand { Connection = connection, CommandText = sql }.ExecuteScalar());
             }
             finally
             {

@@ -96,8 +96,8 @@ namespace ReqRespTagDetails.Controllers
         }
 
         /// <summary>
-        /// Always answers HTTP 200. The outcome is carried only in TablesJson, which stays empty
-        /// unless the switch returned vehicle details.
+        /// Always answers HTTP 200. The outcome is carried in TablesJson: Table1 and Table2 when the
+        /// switch returned vehicle details, else Table1 alone.
         /// </summary>
         [HttpPost]
         public HttpResponseMessage RequestTagDetails(HttpRequestMessage request)
@@ -182,9 +182,11 @@ namespace ReqRespTagDetails.Controllers
                                 CreateXML createxml = new CreateXML();
 
                                 sendxml = createxml.CreatedXML(ReqTagobj);
+                                Writexmfile(FileSavePath, Headreg.msgId + "Request", sendxml);
                                 // The switch's reply comes back as a raw string. Everything that
                                 // follows depends on it being well-formed XML.
                                 responsexml = Objsend.SendRequest(sendxml);
+                                Writexmfile(FileSavePath, Headreg.msgId + "Response", responsexml);
                                 StringReader strsrdr = new StringReader(responsexml);
                                 DataSet dsres = new DataSet();
                                 // ReadXml throws on an empty or malformed reply. Control then goes
@@ -317,8 +319,7 @@ namespace ReqRespTagDetails.Controllers
                                     else
                                     {
                                         // Failure codes are the numeric HTTP status written as
-                                        // text, for example "400". They are stored only in local
-                                        // variables, not in the returned body.
+                                        // text, for example "400", and answered in Table1.
                                         responsecode = System.Convert.ToString(System.Convert.ToInt32(HttpStatusCode.BadRequest));
                                         Result = ValiStatus ? "Signature verification failed for response body." : "special characters found in respose body.";
                                     }
@@ -362,8 +363,7 @@ namespace ReqRespTagDetails.Controllers
             }
             finally
             {
-                // ResEntity and ResTableList are filled but never serialized. The body sent back
-                // is TablesJson alone.
+                // ResTableList holds Table1, the body sent back when TablesJson is still empty.
                 ResEntity.Columns.Add("ResponseCode");
                 ResEntity.Columns.Add("Result");
                 DataRow dr = ResEntity.NewRow();
@@ -378,6 +378,10 @@ namespace ReqRespTagDetails.Controllers
                 // If Request is null, this line throws from inside the finally block. The
                 // exception then escapes the method.
                 responseOut = Request.CreateResponse(HttpStatusCode.OK, "Success");
+                if (string.IsNullOrEmpty(TablesJson))
+                {
+                    TablesJson = commonDB.ConvertDataSetTojSonString(ResTableList);
+                }
                 responseOut.Content = new StringContent(TablesJson, Encoding.UTF8, "application/json");
             }
             return responseOut;
@@ -760,7 +764,8 @@ namespace ReqRespTagDetails.Controllers
                 // If directory does not exist, create it.
                 if (!Directory.Exists(CheckFolder))
                 {
-                    Directory.CreateDirectory(CheckFolder);
+                    // Mono maps backslashes when it opens a file, not when it creates a folder.
+                    Directory.CreateDirectory(CheckFolder.Replace('\\', Path.DirectorySeparatorChar));
                 }
                 // Open file for read / write.
                 if (!System.IO.File.Exists(path))
