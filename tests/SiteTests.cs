@@ -27,5 +27,18 @@ namespace ReqRespTagDetails.Tests
             Assert.Equal("[\"value1\",\"value2\"]", Site.GetStringAsync("api/values").Result);
             Assert.Equal("\"value\"", Site.GetStringAsync("api/ReqRespTagDetails/5").Result);
         }
+
+        [Fact]
+        public void HelpPageListsTheActionsAndShowsOneWithItsSample()
+        {
+            string index = Site.GetStringAsync("Help").Result;
+            Assert.Contains("<a href=\"/Help/Api/POST-api-ReqRespTagDetails\">POST api/ReqRespTagDetails</a>", index);
+            Assert.Contains("GET api/Values/{id}", index);
+
+            string api = Site.GetStringAsync("Help/Api/POST-api-ReqRespTagDetails").Result;
+            Assert.Contains("<h3>application/bson</h3>", api);
+            Assert.Contains("Binary JSON content. See http://bsonspec.org for details.", api);
+            Assert.Equal(404, (int)Site.GetAsync("Help/Api/UNKNOWN").Result.StatusCode);
+        }
     }
 }
