@@ -31,6 +31,7 @@ keys() {
 }
 
 database() {
+  [ -n "$(pg_lsclusters -h)" ] || pg_createcluster "$(ls /usr/lib/postgresql | sort -n | tail -n 1)" main
   cluster=$(pg_lsclusters -h | head -n 1 | awk '{print $1, $2}')
   pg_ctlcluster $cluster start 2>/dev/null || true
   until pg_isready -q -h 127.0.0.1; do sleep 1; done
@@ -64,6 +65,7 @@ start() {
   echo $! > "$RUN/fastcgi.pid"
   sed -e "s|@RUN@|$RUN|g" -e "s|@SITE@|$SITE|g" -e "s|@PORT@|$PORT|g" -e "s|@FCGI_PORT@|$FCGI_PORT|g" nginx.conf > "$RUN/nginx.conf"
   nginx -c "$RUN/nginx.conf"
+  until curl -s -o /dev/null "http://127.0.0.1:$SWITCH_PORT/"; do sleep 1; done
   until curl -sf -m 120 -o /dev/null "http://127.0.0.1:$PORT/"; do sleep 1; done
   echo "Serving http://127.0.0.1:$PORT/"
 }
