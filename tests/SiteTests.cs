@@ -26,6 +26,7 @@ namespace ReqRespTagDetails.Tests
         {
             Assert.Equal("[\"value1\",\"value2\"]", Site.GetStringAsync("api/values").Result);
             Assert.Equal("\"value\"", Site.GetStringAsync("api/ReqRespTagDetails/5").Result);
+            Assert.Equal(204, (int)Site.DeleteAsync("api/ReqRespTagDetails/5").Result.StatusCode);
         }
 
         [Fact]
