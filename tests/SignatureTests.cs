@@ -12,10 +12,12 @@ namespace ReqRespTagDetails.Tests
     /// </summary>
     public class SignatureTests
     {
+        internal static readonly string SiteRoot = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "src");
+
         public SignatureTests()
         {
             // The settings' folders are taken from the site root, as when the site runs.
-            Directory.SetCurrentDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "src"));
+            Directory.SetCurrentDirectory(SiteRoot);
         }
 
         static string SignedRequest(string vehicleRegNo = "KA01AB1234")

@@ -30,8 +30,7 @@ namespace ReqRespTagDetails.Tests
             string[] paths = DatabaseTests.Scalar("SELECT req_xml_path || '|' || resp_xml_path FROM tag_details WHERE tag_id = '34161FA820328E400A1A7D21' ORDER BY sl_no DESC LIMIT 1").Split('|');
             foreach (string path in paths)
             {
-                string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "src", path.Replace('\\', '/'));
-                Assert.Contains("MH12CD5678", File.ReadAllText(file));
+                Assert.Contains("MH12CD5678", File.ReadAllText(Path.Combine(SignatureTests.SiteRoot, path.Replace('\\', '/'))));
             }
         }
 
