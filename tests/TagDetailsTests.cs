@@ -1,8 +1,10 @@
 using System;
 using System.IO;
 using System.Net.Http;
+using System.Reflection;
 using System.Text;
 using Newtonsoft.Json.Linq;
+using ReqRespTagDetails.Controllers;
 using Xunit;
 
 namespace ReqRespTagDetails.Tests
@@ -46,6 +48,17 @@ namespace ReqRespTagDetails.Tests
             Assert.Equal(responseCode, (string)answer["Table1"][0]["ResponseCode"]);
             Assert.Equal(result, (string)answer["Table1"][0]["Result"]);
             Assert.Null(answer["Table2"]);
+        }
+
+        [Fact]
+        public void DisposingTheControllerStopsItsTimer()
+        {
+            ReqRespTagDetailsController controller = new ReqRespTagDetailsController();
+            System.Timers.Timer timer = (System.Timers.Timer)typeof(ReqRespTagDetailsController).GetField("tmrConnection", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(controller);
+
+            controller.Dispose();
+
+            Assert.False(timer.Enabled);
         }
     }
 }

@@ -63,7 +63,8 @@ namespace ReqRespTagDetails.Controllers
         readonly string SSLCertificatePath = Convert.ToString(System.Configuration.ConfigurationManager.AppSettings["SSLCertificatePath"]);
         /// <summary>
         /// Each construction starts a 10-second timer on this instance. The handler stops and
-        /// restarts it around an empty try block.
+        /// restarts it around an empty try block. Dispose releases it when Web API disposes the
+        /// controller at the end of the request.
         /// </summary>
         public ReqRespTagDetailsController()
         {
@@ -74,6 +75,15 @@ namespace ReqRespTagDetails.Controllers
                 this.tmrConnection.Enabled = true;
                 this.tmrConnection.Start();
             }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                this.tmrConnection.Dispose();
+            }
+            base.Dispose(disposing);
         }
 
         /// <summary>
