@@ -300,21 +300,12 @@ namespace ReqRespTagDetails.Controllers
 
                                                 JArray array = new JArray();
                                                 array.Add(first);
-                                                // Table2 is added as a JSON string rather than a
-                                                // nested object. Serializing it again escapes the
-                                                // inner quotes, which the string edits below then
-                                                // undo.
-                                                obj1 = new JObject(new JProperty("Table1", array), new JProperty("Table2", (JsonConvert.SerializeObject(RespTagobj.Txn.Resp.Vehicle.VehicleDetails))));
-                                                // Removing every backslash also removes legitimate
-                                                // escapes inside values. The second Replace drops
-                                                // the opening quote before the Table2 array. This
-                                                // only works while the serialized details start with
-                                                // [{"Detail.
-                                                TablesJson = JsonConvert.SerializeObject(obj1).Replace("\\", "").Replace("\"Table2\":\"[{\"Detail", "\"Table2\":[{\"Detail");
-                                                // Drops the quote that closed the Table2 string from
-                                                // the last three characters. For example, ]"}
-                                                // becomes ]}. This assumes the JSON ends in exactly
-                                                // that shape.
+                                                // Table2 is added as the nested array of details,
+                                                // so their values keep their JSON escapes.
+                                                obj1 = new JObject(new JProperty("Table1", array), new JProperty("Table2", JToken.FromObject(RespTagobj.Txn.Resp.Vehicle.VehicleDetails)));
+                                                TablesJson = JsonConvert.SerializeObject(obj1);
+                                                // Drops any quote from the last three characters.
+                                                // The JSON ends in }]}, which holds none.
                                                 string lastchar = TablesJson.Substring(TablesJson.Length - 3, 3).Replace("\"", "");
                                                 TablesJson = TablesJson.Remove(TablesJson.Length - 3, 3) + lastchar;
                                                 #endregion
@@ -544,8 +535,8 @@ namespace ReqRespTagDetails.Controllers
 
                                                 JArray array = new JArray();
                                                 array.Add(first);
-                                                obj1 = new JObject(new JProperty("Table1", array), new JProperty("Table2", (JsonConvert.SerializeObject(RespTagobj.Txn.Resp.Vehicle.VehicleDetails))));
-                                                TablesJson = JsonConvert.SerializeObject(obj1).Replace("\\", "").Replace("\"Table2\":\"[{\"Detail", "\"Table2\":[{\"Detail");
+                                                obj1 = new JObject(new JProperty("Table1", array), new JProperty("Table2", JToken.FromObject(RespTagobj.Txn.Resp.Vehicle.VehicleDetails)));
+                                                TablesJson = JsonConvert.SerializeObject(obj1);
                                                 string lastchar = TablesJson.Substring(TablesJson.Length - 3, 3).Replace("\"", "");
                                                 TablesJson = TablesJson.Remove(TablesJson.Length - 3, 3) + lastchar;
                                                 #endregion
