@@ -297,10 +297,11 @@ namespace ReqRespTagDetails.DBConnection
         /// </summary>
         public string GetQuery(string ID)
         {
+            XmlTextReader xtr = null;
             try
             {
                 string LPath = AppDomain.CurrentDomain.BaseDirectory + "Query.xml";
-                XmlTextReader xtr = new XmlTextReader(LPath);
+                xtr = new XmlTextReader(LPath);
                 // Stops the reader from fetching external DTDs or entities that the file
                 // references.
                 xtr.XmlResolver = null;
@@ -336,13 +337,19 @@ namespace ReqRespTagDetails.DBConnection
                             break;
                     }
                 }
-                xtr.Close();
                 return str;
             }
             catch (Exception ex)
             {
                 objLogtrace.WriteApplicationLog("ReqRespTagDetailAPI", "CommonDBConnection", "GetQuery", "Entered into catch block: " + Convert.ToString(ex.Message));
                 return "";
+            }
+            finally
+            {
+                if (xtr != null)
+                {
+                    xtr.Close();
+                }
             }
         }
 
