@@ -304,10 +304,6 @@ namespace ReqRespTagDetails.Controllers
                                                 // so their values keep their JSON escapes.
                                                 obj1 = new JObject(new JProperty("Table1", array), new JProperty("Table2", JToken.FromObject(RespTagobj.Txn.Resp.Vehicle.VehicleDetails)));
                                                 TablesJson = JsonConvert.SerializeObject(obj1);
-                                                // Drops any quote from the last three characters.
-                                                // The JSON ends in }]}, which holds none.
-                                                string lastchar = TablesJson.Substring(TablesJson.Length - 3, 3).Replace("\"", "");
-                                                TablesJson = TablesJson.Remove(TablesJson.Length - 3, 3) + lastchar;
                                                 #endregion
                                             }
                                         }
@@ -537,8 +533,6 @@ namespace ReqRespTagDetails.Controllers
                                                 array.Add(first);
                                                 obj1 = new JObject(new JProperty("Table1", array), new JProperty("Table2", JToken.FromObject(RespTagobj.Txn.Resp.Vehicle.VehicleDetails)));
                                                 TablesJson = JsonConvert.SerializeObject(obj1);
-                                                string lastchar = TablesJson.Substring(TablesJson.Length - 3, 3).Replace("\"", "");
-                                                TablesJson = TablesJson.Remove(TablesJson.Length - 3, 3) + lastchar;
                                                 #endregion
                                             }
                                         }
