@@ -38,7 +38,7 @@ namespace ReqRespTagDetails.Controllers
         /// Holds the Table1/Table2 envelope built during a request. It is an instance field, so it
         /// is not shared between requests.
         /// </summary>
-        JObject obj1 = null;
+        JObject objTables = null;
         System.Timers.Timer tmrConnection;
         CommonDBConnection commonDB = new CommonDBConnection();
         ClsMaintainLog objLogtrace = new ClsMaintainLog();
@@ -46,7 +46,7 @@ namespace ReqRespTagDetails.Controllers
         /// Root folder for the dated request and response paths passed to SaveRequestRespose.
         /// </summary>
         readonly string FileSavePath = Convert.ToString(System.Configuration.ConfigurationManager.AppSettings["FileDirectoryPath"]);
-        private static object objlck2 = new object();
+        private static object objFileLock = new object();
         readonly string Certificatename = Convert.ToString(System.Configuration.ConfigurationManager.AppSettings["SSLCertificateName"]);
         /// <summary>
         /// Pipe-separated list of substrings that ValidateValue rejects in a response. Empty
@@ -302,8 +302,8 @@ namespace ReqRespTagDetails.Controllers
                                                 array.Add(first);
                                                 // Table2 is added as the nested array of details,
                                                 // so their values keep their JSON escapes.
-                                                obj1 = new JObject(new JProperty("Table1", array), new JProperty("Table2", JToken.FromObject(RespTagobj.Txn.Resp.Vehicle.VehicleDetails)));
-                                                TablesJson = JsonConvert.SerializeObject(obj1);
+                                                objTables = new JObject(new JProperty("Table1", array), new JProperty("Table2", JToken.FromObject(RespTagobj.Txn.Resp.Vehicle.VehicleDetails)));
+                                                TablesJson = JsonConvert.SerializeObject(objTables);
                                                 #endregion
                                             }
                                         }
@@ -531,8 +531,8 @@ namespace ReqRespTagDetails.Controllers
 
                                                 JArray array = new JArray();
                                                 array.Add(first);
-                                                obj1 = new JObject(new JProperty("Table1", array), new JProperty("Table2", JToken.FromObject(RespTagobj.Txn.Resp.Vehicle.VehicleDetails)));
-                                                TablesJson = JsonConvert.SerializeObject(obj1);
+                                                objTables = new JObject(new JProperty("Table1", array), new JProperty("Table2", JToken.FromObject(RespTagobj.Txn.Resp.Vehicle.VehicleDetails)));
+                                                TablesJson = JsonConvert.SerializeObject(objTables);
                                                 #endregion
                                             }
                                         }
@@ -775,7 +775,7 @@ namespace ReqRespTagDetails.Controllers
                 Writer = new StreamWriter(File);
                 // The static lock only serializes the WriteLine call. Opening the file and
                 // flushing it on Close happen outside the lock.
-                lock (objlck2)
+                lock (objFileLock)
                 {
                     Writer.WriteLine(FileData);
                 }
