@@ -126,7 +126,7 @@ namespace ReqRespTagDetails.Controllers
             ReqRespTagDetails.Models.XmlResp.RespTagDetails RespTagobj = new Models.XmlResp.RespTagDetails();
             ReqRespTagDetails.Models.XmlReq.Head Headreg = new Models.XmlReq.Head();
             ReqRespTagDetails.Models.XmlReq.Txn Txnreg = new Models.XmlReq.Txn();
-            ReqRespTagDetails.Models.XmlReq.TxnVehicle Vehregreg = new Models.XmlReq.TxnVehicle();
+            ReqRespTagDetails.Models.XmlReq.TxnVehicle Vehiclereg = new Models.XmlReq.TxnVehicle();
             ReqRespTagDetails.Models.XmlResp.RespTagDetails objgenerateresponse = new ReqRespTagDetails.Models.XmlResp.RespTagDetails();
             ReqRespTagDetails.Models.ReqRespDBModels objReqRespDBModels = new ReqRespDBModels();
             ReqRespTagDetails.Models.RespErrorModels objRespErrorModels = new ReqRespTagDetails.Models.RespErrorModels();
@@ -179,15 +179,15 @@ namespace ReqRespTagDetails.Controllers
                                     Txnreg.ts = Convert.ToString(dtData.Rows[0]["TXN_TS"]);
                                     Txnreg.type = Convert.ToString(dtData.Rows[0]["TYPE"]);
                                     Txnreg.orgTxnId = Convert.ToString(dtData.Rows[0]["ORG_TXNID"]);
-                                    Vehregreg.TID = Convert.ToString(dtData.Rows[0]["TID"]);
-                                    Vehregreg.vehicleRegNo = Convert.ToString(dtData.Rows[0]["VEHICLEREGNO"]);
-                                    Vehregreg.tagId = Convert.ToString(dtData.Rows[0]["TAGID"]);
+                                    Vehiclereg.TID = Convert.ToString(dtData.Rows[0]["TID"]);
+                                    Vehiclereg.vehicleRegNo = Convert.ToString(dtData.Rows[0]["VEHICLEREGNO"]);
+                                    Vehiclereg.tagId = Convert.ToString(dtData.Rows[0]["TAGID"]);
                                 }
                                 ReqTagobj.Head = Headreg;
                                 ReqTagobj.Txn = Txnreg;
                                 // Vehicle is attached after Txn is assigned, so it lands on the
                                 // same Txn object that gets serialized.
-                                ReqTagobj.Txn.Vehicle = Vehregreg;
+                                ReqTagobj.Txn.Vehicle = Vehiclereg;
 
                                 CreateXML createxml = new CreateXML();
 
@@ -216,16 +216,16 @@ namespace ReqRespTagDetails.Controllers
                                     // would throw there.
                                     if (dsres.Tables.Contains("Detail") && dsres.Tables["Detail"].Rows.Count > 0)
                                     {
-                                        DataTable dtexccodepath = dsres.Tables["Detail"];
-                                        if (dtexccodepath.Rows.Count > 0)
+                                        DataTable dtDetail = dsres.Tables["Detail"];
+                                        if (dtDetail.Rows.Count > 0)
                                         {
-                                            for (int i = 0; i < dtexccodepath.Rows.Count; i++)
+                                            for (int i = 0; i < dtDetail.Rows.Count; i++)
                                             {
                                                 // Column 0 is taken as the detail name and column 1
                                                 // as its value. This depends on the order in which
                                                 // ReadXml infers the columns.
-                                                string Name = dtexccodepath.Rows[i][0].ToString();
-                                                string Value = dtexccodepath.Rows[i][1].ToString();
+                                                string Name = dtDetail.Rows[i][0].ToString();
+                                                string Value = dtDetail.Rows[i][1].ToString();
                                                 // A repeated name overwrites the earlier value, so
                                                 // the last occurrence wins. Names not listed here
                                                 // are ignored.
@@ -268,7 +268,7 @@ namespace ReqRespTagDetails.Controllers
                                         // The schema result and message are not used. A reply that
                                         // fails the XSD still goes on to deserialization and
                                         // saving.
-                                        bool tempstatus = ValidateXML(responsexml, out errormsg);
+                                        bool schemastatus = ValidateXML(responsexml, out errormsg);
                                         using (StringReader sr = new StringReader(responsexml))
                                         {
                                             XmlSerializer reader = new XmlSerializer(typeof(ReqRespTagDetails.Models.XmlResp.RespTagDetails));
@@ -283,7 +283,7 @@ namespace ReqRespTagDetails.Controllers
                                         // The exchange is stored before the response code is read,
                                         // so it is saved even if Txn.Resp turns out to be null
                                         // below.
-                                        int objREsp = commonDB.SaveRequestRespose(RespTagobj, requestfilepath, responsefilepath);
+                                        int intTxnSlNo = commonDB.SaveRequestRespose(RespTagobj, requestfilepath, responsefilepath);
                                         responsecode = RespTagobj.Txn.Resp.RespCode;
                                         Result = RespTagobj.Txn.Resp.Result;
                                         if (RespTagobj.Txn.Resp.Vehicle != null)
@@ -404,7 +404,7 @@ namespace ReqRespTagDetails.Controllers
             ReqRespTagDetails.Models.XmlResp.RespTagDetails RespTagobj = new Models.XmlResp.RespTagDetails();
             ReqRespTagDetails.Models.XmlReq.Head Headreg = new Models.XmlReq.Head();
             ReqRespTagDetails.Models.XmlReq.Txn Txnreg = new Models.XmlReq.Txn();
-            ReqRespTagDetails.Models.XmlReq.TxnVehicle Vehregreg = new Models.XmlReq.TxnVehicle();
+            ReqRespTagDetails.Models.XmlReq.TxnVehicle Vehiclereg = new Models.XmlReq.TxnVehicle();
             ReqRespTagDetails.Models.XmlResp.RespTagDetails objgenerateresponse = new ReqRespTagDetails.Models.XmlResp.RespTagDetails();
             ReqRespTagDetails.Models.ReqRespDBModels objReqRespDBModels = new ReqRespDBModels();
             ReqRespTagDetails.Models.RespErrorModels objRespErrorModels = new ReqRespTagDetails.Models.RespErrorModels();
@@ -441,13 +441,13 @@ namespace ReqRespTagDetails.Controllers
                                     Txnreg.type = Convert.ToString(dtData.Rows[0]["TYPE"]);
                                     Txnreg.orgTxnId = Convert.ToString(dtData.Rows[0]["ORG_TXNID"]);
 
-                                    Vehregreg.TID = Convert.ToString(dtData.Rows[0]["TID"]);
-                                    Vehregreg.vehicleRegNo = Convert.ToString(dtData.Rows[0]["VEHICLEREGNO"]);
-                                    Vehregreg.tagId = Convert.ToString(dtData.Rows[0]["TAGID"]);
+                                    Vehiclereg.TID = Convert.ToString(dtData.Rows[0]["TID"]);
+                                    Vehiclereg.vehicleRegNo = Convert.ToString(dtData.Rows[0]["VEHICLEREGNO"]);
+                                    Vehiclereg.tagId = Convert.ToString(dtData.Rows[0]["TAGID"]);
                                 }
                                 ReqTagobj.Head = Headreg;
                                 ReqTagobj.Txn = Txnreg;
-                                ReqTagobj.Txn.Vehicle = Vehregreg;
+                                ReqTagobj.Txn.Vehicle = Vehiclereg;
 
                                 CreateXML createxml = new CreateXML();
 
@@ -469,13 +469,13 @@ namespace ReqRespTagDetails.Controllers
                                     // NullReferenceException here.
                                     if (dsres.Tables["Detail"].Rows.Count > 0)
                                     {
-                                        DataTable dtexccodepath = dsres.Tables["Detail"];
-                                        if (dtexccodepath.Rows.Count > 0)
+                                        DataTable dtDetail = dsres.Tables["Detail"];
+                                        if (dtDetail.Rows.Count > 0)
                                         {
-                                            for (int i = 0; i < dtexccodepath.Rows.Count; i++)
+                                            for (int i = 0; i < dtDetail.Rows.Count; i++)
                                             {
-                                                string Name = dtexccodepath.Rows[i][0].ToString();
-                                                string Value = dtexccodepath.Rows[i][1].ToString();
+                                                string Name = dtDetail.Rows[i][0].ToString();
+                                                string Value = dtDetail.Rows[i][1].ToString();
                                                 switch (Name)
                                                 {
                                                     case "TAGID":
@@ -509,7 +509,7 @@ namespace ReqRespTagDetails.Controllers
                                     if (ValiStatus && verifyxmlstatus)
                                     {
                                         string errormsg;
-                                        bool tempstatus = ValidateXML(responsexml, out errormsg);
+                                        bool schemastatus = ValidateXML(responsexml, out errormsg);
                                         using (StringReader sr = new StringReader(responsexml))
                                         {
                                             XmlSerializer reader = new XmlSerializer(typeof(ReqRespTagDetails.Models.XmlResp.RespTagDetails));
@@ -517,7 +517,7 @@ namespace ReqRespTagDetails.Controllers
                                         }
                                         string requestfilepath = FileSavePath + "\\" + year + "\\" + month + "\\" + Day + "\\" + Headreg.msgId + "Request.xml";
                                         string responsefilepath = FileSavePath + "\\" + year + "\\" + month + "\\" + Day + "\\" + Headreg.msgId + "Response.xml";
-                                        int objREsp = commonDB.SaveRequestRespose(RespTagobj, requestfilepath, responsefilepath);
+                                        int intTxnSlNo = commonDB.SaveRequestRespose(RespTagobj, requestfilepath, responsefilepath);
                                         responsecode = RespTagobj.Txn.Resp.RespCode;
                                         Result = RespTagobj.Txn.Resp.Result;
                                         if (RespTagobj.Txn.Resp.Vehicle != null)
