@@ -604,8 +604,7 @@ namespace ReqRespTagDetails.Controllers
         /// </summary>
         public ReqRespTagDetails.Models.RequestEntity getValuesFromJson(string jsonRequest)
         {
-            ReqRespTagDetails.Models.RequestEntity requestEntity = JsonConvert.DeserializeObject<ReqRespTagDetails.Models.RequestEntity>(jsonRequest);
-            return requestEntity;
+            return JsonConvert.DeserializeObject<ReqRespTagDetails.Models.RequestEntity>(jsonRequest);
         }
 
         /// <summary>
@@ -662,11 +661,10 @@ namespace ReqRespTagDetails.Controllers
             string sError = "";
             try
             {
-                string msgxml = xmlinput;
                 XmlSchemaSet schema = new XmlSchemaSet();
                 string path = AppDomain.CurrentDomain.BaseDirectory + @"XSD\XMLSchema0.xsd";
                 schema.Add("http://npci.org/etc/schema/", path);
-                XDocument xdoc = XDocument.Parse(msgxml);
+                XDocument xdoc = XDocument.Parse(xmlinput);
                 // Validation errors do not throw. The handler records them and marks the result
                 // false, so only load or parse failures reach the catch block.
                 xdoc.Validate(schema, (s, e) => { sError = e.Message; schemaValidation = false; });
@@ -705,8 +703,7 @@ namespace ReqRespTagDetails.Controllers
                 // signature fails.
                 xmlDoc.PreserveWhitespace = true;
                 xmlDoc.LoadXml(InputXML);
-                bool status = VerifyXml(xmlDoc, key);
-                return status;
+                return VerifyXml(xmlDoc, key);
             }
             catch (Exception ex)
             {

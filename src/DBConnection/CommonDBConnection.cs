@@ -67,7 +67,7 @@ namespace ReqRespTagDetails.DBConnection
             {
                 LOGS.ClsMaintainLog objLogtrace = new LOGS.ClsMaintainLog();
                 objLogtrace.WriteApplicationLog("ReqRespTagDetailsAPI", "OracleDataBaseConnection", "DecryptConnectionPassword", "Failed to read encrypted connection.");
-                return strOracleConnection = "";
+                return "";
             }
         }
 
