@@ -142,7 +142,7 @@ namespace ReqRespTagDetails.Controllers
                 {
                     Task<string> task = request.Content.ReadAsStringAsync();
                     // Blocking on .Result ties up the request thread until the body is fully read.
-                    content = task.Result.ToString();
+                    content = task.Result;
                     if (!string.IsNullOrEmpty(content))
                     {
                         // The JSON body is deserialized into RequestEntity and used as the lookup
@@ -289,7 +289,7 @@ namespace ReqRespTagDetails.Controllers
                                         if (RespTagobj.Txn.Resp.Vehicle != null)
                                         {
                                             // VehiDetails is computed but never used.
-                                            string VehiDetails = JsonConvert.SerializeObject(RespTagobj.Txn.Resp.Vehicle.VehicleDetails).ToString().Replace("\\", "");
+                                            string VehiDetails = JsonConvert.SerializeObject(RespTagobj.Txn.Resp.Vehicle.VehicleDetails).Replace("\\", "");
                                             if (RespTagobj.Txn.Resp.Vehicle != null && RespTagobj.Txn.Resp.Vehicle.VehicleDetails != null)
                                             {
                                                 #region new code
@@ -355,7 +355,7 @@ namespace ReqRespTagDetails.Controllers
                 // silently.
                 if (LogTrace == "TRUE")
                 {
-                    objLogtrace.WriteApplicationLog("ReqRespTagDetailAPI", "ReRespTagDetail", "RequestTagDetail", "Entered into catch block: " + System.Convert.ToString(exp.Message));
+                    objLogtrace.WriteApplicationLog("ReqRespTagDetailAPI", "ReRespTagDetail", "RequestTagDetail", "Entered into catch block: " + exp.Message);
                 }
             }
             finally
@@ -522,7 +522,7 @@ namespace ReqRespTagDetails.Controllers
                                         Result = RespTagobj.Txn.Resp.Result;
                                         if (RespTagobj.Txn.Resp.Vehicle != null)
                                         {
-                                            string VehiDetails = JsonConvert.SerializeObject(RespTagobj.Txn.Resp.Vehicle.VehicleDetails).ToString().Replace("\\", "");
+                                            string VehiDetails = JsonConvert.SerializeObject(RespTagobj.Txn.Resp.Vehicle.VehicleDetails).Replace("\\", "");
                                             if (RespTagobj.Txn.Resp.Vehicle != null && RespTagobj.Txn.Resp.Vehicle.VehicleDetails != null)
                                             {
                                                 #region new code
@@ -578,7 +578,7 @@ namespace ReqRespTagDetails.Controllers
                 Result = "Internal Server Error";
                 if (LogTrace == "TRUE")
                 {
-                    objLogtrace.WriteApplicationLog("ReqRespTagDetailAPI", "ReRespTagDetail", "RequestTagDetail", "Entered into catch block: " + System.Convert.ToString(exp.Message));
+                    objLogtrace.WriteApplicationLog("ReqRespTagDetailAPI", "ReRespTagDetail", "RequestTagDetail", "Entered into catch block: " + exp.Message);
                 }
             }
             finally
@@ -673,7 +673,7 @@ namespace ReqRespTagDetails.Controllers
             catch (Exception ex)
             {
                 schemaValidation = false;
-                errorMessage = "XML Schema Validation : " + System.Convert.ToString(ex.Message);
+                errorMessage = "XML Schema Validation : " + ex.Message;
                 if (LogTrace == "TRUE")
                 {
                     objLogtrace.WriteApplicationLog("ReqRespTagDetails", "ReqRespTagDetailsController", "ValidateXML", errorMessage);

@@ -165,7 +165,7 @@ namespace ReqRespTagDetails.DBConnection
             }
             catch (Exception ex)
             {
-                objLogtrace.WriteApplicationLog("ReqRespTagDetailAPI", "CommonDBConnection", "SaveRequestRespose", "Entered into catch block: " + ex.Message.ToString());
+                objLogtrace.WriteApplicationLog("ReqRespTagDetailAPI", "CommonDBConnection", "SaveRequestRespose", "Entered into catch block: " + ex.Message);
                 return 0;
             }
             finally
@@ -198,7 +198,7 @@ namespace ReqRespTagDetails.DBConnection
             }
             catch (Exception ex)
             {
-                objLogtrace.WriteApplicationLog("ReqRespTagDetailAPI", "CommonDBConnection", "Get_Xml_Data", "Entered into catch block: " + ex.Message.ToString());
+                objLogtrace.WriteApplicationLog("ReqRespTagDetailAPI", "CommonDBConnection", "Get_Xml_Data", "Entered into catch block: " + ex.Message);
                 return ds;
             }
             finally
@@ -242,7 +242,7 @@ namespace ReqRespTagDetails.DBConnection
             }
             catch (Exception ex)
             {
-                objLogtrace.WriteApplicationLog("ReqRespTagDetailAPI", "CommonDBConnection", "ValidateInputRequest", "Entered into catch block: " + Convert.ToString(ex.Message));
+                objLogtrace.WriteApplicationLog("ReqRespTagDetailAPI", "CommonDBConnection", "ValidateInputRequest", "Entered into catch block: " + ex.Message);
                 return false;
             }
         }
@@ -276,7 +276,7 @@ namespace ReqRespTagDetails.DBConnection
             }
             catch (Exception ex)
             {
-                objLogtrace.WriteApplicationLog("ReqRespTagDetailAPI", "CommonDBConnection", "ExecuteConfigValue", "Entered into catch block: " + ex.Message.ToString());
+                objLogtrace.WriteApplicationLog("ReqRespTagDetailAPI", "CommonDBConnection", "ExecuteConfigValue", "Entered into catch block: " + ex.Message);
                 return str;
             }
             finally
@@ -341,7 +341,7 @@ namespace ReqRespTagDetails.DBConnection
             }
             catch (Exception ex)
             {
-                objLogtrace.WriteApplicationLog("ReqRespTagDetailAPI", "CommonDBConnection", "GetQuery", "Entered into catch block: " + Convert.ToString(ex.Message));
+                objLogtrace.WriteApplicationLog("ReqRespTagDetailAPI", "CommonDBConnection", "GetQuery", "Entered into catch block: " + ex.Message);
                 return "";
             }
             finally
