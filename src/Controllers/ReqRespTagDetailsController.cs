@@ -288,8 +288,6 @@ namespace ReqRespTagDetails.Controllers
                                         Result = RespTagobj.Txn.Resp.Result;
                                         if (RespTagobj.Txn.Resp.Vehicle != null)
                                         {
-                                            // VehiDetails is computed but never used.
-                                            string VehiDetails = JsonConvert.SerializeObject(RespTagobj.Txn.Resp.Vehicle.VehicleDetails).Replace("\\", "");
                                             if (RespTagobj.Txn.Resp.Vehicle != null && RespTagobj.Txn.Resp.Vehicle.VehicleDetails != null)
                                             {
                                                 #region new code
@@ -522,7 +520,6 @@ namespace ReqRespTagDetails.Controllers
                                         Result = RespTagobj.Txn.Resp.Result;
                                         if (RespTagobj.Txn.Resp.Vehicle != null)
                                         {
-                                            string VehiDetails = JsonConvert.SerializeObject(RespTagobj.Txn.Resp.Vehicle.VehicleDetails).Replace("\\", "");
                                             if (RespTagobj.Txn.Resp.Vehicle != null && RespTagobj.Txn.Resp.Vehicle.VehicleDetails != null)
                                             {
                                                 #region new code
